@@ -66,10 +66,6 @@ namespace WatsonWebsocket
 
         public Task<bool> SendAsync(string data)
         {
-            if (_socket == null)
-            {
-                return Task.FromResult(false);
-            }
             return WebSocketMessages.Send(_socket, data, WebSocketMessageType.Text);
         }
 
