@@ -62,6 +62,8 @@ namespace JALMERA.StreamdeckConnectionManager
                 OnLog(
                     MessageResult.Error(
                         $@"Client initialized but failed to connect: {ex.Message}"));
+                _client.Dispose();
+                _client = null;
                 return false;
             }
 
@@ -72,6 +74,8 @@ namespace JALMERA.StreamdeckConnectionManager
             }
 
             OnLog(MessageResult.Error($"Client initialized but failed to connect: unknown."));
+            _client.Dispose();
+            _client = null;
             return false;
         }
 

@@ -10,7 +10,7 @@ namespace WatsonWebsocket
     public class WatsonWsClient : IDisposable
     {
         private readonly Uri _uri;
-        private ClientWebSocket _socket;
+        private readonly ClientWebSocket _socket = new ClientWebSocket();
 
         public WatsonWsClient(string host, int port)
         {
@@ -22,36 +22,33 @@ namespace WatsonWebsocket
         /// </summary>
         public int KeepAliveInterval { get; set; } = 30;
 
-        public bool Connected => _socket != null && _socket.State == WebSocketState.Open;
+        public bool Connected => _socket.State == WebSocketState.Open;
 
         public event EventHandler ServerConnected;
         public event EventHandler ServerDisconnected;
         public event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
         /// <summary>
-        /// Connects with a fresh socket, so a failed try can be made again; raises ServerConnected
+        /// Connects the client's one socket, which can be started only once; raises ServerConnected
         /// only on success.
         /// </summary>
         public async Task<bool> StartWithTimeoutAsync(int timeout)
         {
-            var socket = new ClientWebSocket();
-            socket.Options.KeepAliveInterval = TimeSpan.FromSeconds(KeepAliveInterval);
+            _socket.Options.KeepAliveInterval = TimeSpan.FromSeconds(KeepAliveInterval);
             try
             {
                 using (var cancellation = new CancellationTokenSource(TimeSpan.FromSeconds(timeout)))
                 {
-                    await socket.ConnectAsync(_uri, cancellation.Token);
+                    await _socket.ConnectAsync(_uri, cancellation.Token);
                 }
             }
             catch (Exception)
             {
-                socket.Dispose();
                 return false;
             }
 
-            _socket = socket;
             ServerConnected?.Invoke(this, EventArgs.Empty);
-            _ = ReceiveUntilDisconnected(socket);
+            _ = ReceiveUntilDisconnected(_socket);
             return true;
         }
 
@@ -71,12 +68,12 @@ namespace WatsonWebsocket
 
         public void Stop()
         {
-            _socket?.Abort();
+            _socket.Abort();
         }
 
         public void Dispose()
         {
-            _socket?.Dispose();
+            _socket.Dispose();
         }
     }
 }
