@@ -48,16 +48,16 @@ namespace WatsonWebsocket
             }
 
             ServerConnected?.Invoke(this, EventArgs.Empty);
-            _ = ReceiveUntilDisconnected(_socket);
+            _ = ReceiveUntilDisconnected();
             return true;
         }
 
         /// <summary>
         /// Raises ServerDisconnected once, when the connection ends.
         /// </summary>
-        private async Task ReceiveUntilDisconnected(ClientWebSocket socket)
+        private async Task ReceiveUntilDisconnected()
         {
-            await WebSocketMessages.Receive(socket, data => MessageReceived?.Invoke(this, new MessageReceivedEventArgs(data)));
+            await WebSocketMessages.Receive(_socket, data => MessageReceived?.Invoke(this, new MessageReceivedEventArgs(data)));
             ServerDisconnected?.Invoke(this, EventArgs.Empty);
         }
 
