@@ -1,5 +1,4 @@
 using System;
-using System.Net.WebSockets;
 using System.Text;
 using System.Threading.Tasks;
 using JALMERA.StreamdeckConnectionManager.Messages;

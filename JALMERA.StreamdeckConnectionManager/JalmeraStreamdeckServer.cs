@@ -2,7 +2,6 @@ using JALMERA.StreamdeckConnectionManager.Messages;
 using System;
 using System.Linq;
 using System.Net.WebSockets;
-using System.Resources;
 using System.Text;
 using WatsonWebsocket;
 
